@@ -12,7 +12,7 @@ namespace BrickPainter
         static void Main(string[] args)
         {
             //Initial file checks.
-            string currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\lv.enc";
+            string currentPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "lv.enc");
             if (!File.Exists(currentPath))
             {
                 MessageBox.Show("Some of the game files are missing.  Please re-install the game.", "Missing game files", MessageBoxButtons.OK, MessageBoxIcon.Error);
