@@ -87,7 +87,7 @@ namespace BrickPainter
             for (int type = 1; type < _tileTextures.Length; type++)
                 _tileTextures[type] = Content.Load<Texture2D>("Tiles/Tile" + type);
             for (int type = 3; type < _tileTextures.Length; type++)
-                _bonusPlates.Add(new BonusPlates(type, new Vector2(10, (type - 3) * 125 + 10), _tileTextures[type], BonusText[type - 3]));
+                _bonusPlates.Add(new BonusPlates(type, new Vector2(10, (type - 3) * 120 + 10), _tileTextures[type], BonusText[type - 3]));
             _player = new Player(TileSize, _playerTexture);
             LoadLevels(CryptorEngine.Decrypt(File.ReadAllText(Path.Combine(_folder, "lv.enc")), true));
             if (File.Exists(HighScorePath))
