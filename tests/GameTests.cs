@@ -267,25 +267,32 @@ namespace BrickPainter.Tests
             Assert.Equal(BrickPainter.Screens.EnterName, _game.Screen);
         }
 
-        [Fact]
-        public void HudIsDrawnDuringPlay()
+        /// <summary>Draws one frame of the game into a target of the screen's size and reads it back.</summary>
+        private Color[] Render()
         {
-            Color[] top = new Color[768 * 40];
-            RenderTarget2D frame = new RenderTarget2D(_game.GraphicsDevice, 768, 40);
-            _game.StartLevel(0, true);
+            Color[] pixels = new Color[768 * 1024];
+            RenderTarget2D frame = new RenderTarget2D(_game.GraphicsDevice, 768, 1024);
             _game.GraphicsDevice.SetRenderTarget(frame);
             typeof(BrickPainter).GetMethod("Draw", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_game, new object[] { new GameTime() });
             _game.GraphicsDevice.SetRenderTarget(null);
-            frame.GetData(top);
-            Assert.Contains(top, pixel => pixel.R > 128);
+            frame.GetData(pixels);
+            return pixels;
         }
 
         [Fact]
-        public void BonusGuideOpensAndClosesWithKeys()
+        public void HudIsDrawnDuringPlay()
+        {
+            _game.StartLevel(0, true);
+            Assert.Contains(Render().Take(768 * 40), pixel => pixel.R > 128);
+        }
+
+        [Fact]
+        public void BonusGuideShowsEachBonusTileAndClosesWithAKey()
         {
             Update(Keys.B);
             Assert.Equal(BrickPainter.Screens.BonusGuide, _game.Screen);
-            _game.RunOneFrame();
+            Color[] pixels = Render();
+            Assert.All(Enumerable.Range(0, 8), row => Assert.Equal(Color.White, pixels[(74 + row * 120) * 768 + 74]));
             Update(Keys.Escape);
             Assert.Equal(BrickPainter.Screens.LevelSelect, _game.Screen);
         }
