@@ -34,14 +34,14 @@ namespace BrickPainter
 
         }
 
-        public static Vector2 ISOToTwoD(Vector2 positionISO, int TileWidth, int TileHeight)
+        public static Vector2 ISOToTwoD(Vector2 positionISO, int TileWidth, int TileHeight, int yOffset)
         {
             Vector2 position2D = new Vector2(0, 0);
-            position2D.X = ((positionISO.X / (TileWidth / 2)) + (positionISO.Y / (TileHeight / 2))) / 2;
-            position2D.Y = ((positionISO.Y / (TileHeight / 2)) - (positionISO.X / (TileWidth / 2))) / 2;
-
-            position2D.X = position2D.X - (GameSetup.ViewportWidth / 2);
-            position2D.Y = position2D.Y - (GameSetup.ViewportHeight / 2);
+            // Take off the screen offset that TwoDToISO adds (its result for tile 0,0), then undo
+            // its tile scales.
+            positionISO = positionISO - TwoDToISO(Vector2.Zero, TileWidth, TileHeight, yOffset);
+            position2D.X = ((positionISO.X / ((TileWidth / 2) - 13)) + (positionISO.Y / ((TileHeight / 2) - yOffset))) / 2;
+            position2D.Y = ((positionISO.Y / ((TileHeight / 2) - yOffset)) - (positionISO.X / ((TileWidth / 2) - 13))) / 2;
 
             return position2D;
         }

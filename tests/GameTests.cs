@@ -103,6 +103,8 @@ namespace BrickPainter.Tests
                 _game.StartLevel(level, true);
                 Assert.Equal(GameSetup.GameCols * GameSetup.GameRows, _game.Plates.Count);
                 Assert.All(_game.Plates, plate => Assert.True(plate.TileType == 0 || plate.Texture != null));
+                Assert.All(_game.Plates, plate => Assert.True(Vector2.Distance(plate.Position,
+                    ISO.ISOToTwoD(ISO.TwoDToISO(plate.Position, 128, 128, 20), 128, 128, 20)) < 0.001f));
                 Assert.Equal(1, Plate(0, 0).TileType);
                 Assert.Equal(Vector2.Zero, _game.Player.Position);
                 types.UnionWith(_game.Plates.Select(plate => plate.TileType));
