@@ -21,7 +21,7 @@ namespace BrickPainter
         private const int LevelTime = 60000;
         private const int ExtraTime = 10000;
         private const int FallTime = 1000;
-        private const int ExplosionFrames = 77;
+        private const int ExplosionFrames = 78;
         private const double TileScore = 10;
         private const int HighScoreRows = 10;
         private static readonly string[] BonusText =

@@ -109,8 +109,8 @@ namespace BrickPainter
                 if (index > 13 && index <= 26) { curY = 128; curX = index - 13; }
                 else if (index > 26 && index <= 39) { curY = 128 * 2; curX = index - 26; }
                 else if (index > 39 && index <= 52) { curY = 128 * 3; curX = index - 39; }
-                else if (index > 52 && index <= 64) { curY = 128 * 4; curX = index - 52; }
-                else if (index > 64) { curY = 128 * 5; curX = index - 64; }
+                else if (index > 52 && index <= 65) { curY = 128 * 4; curX = index - 52; }
+                else if (index > 65) { curY = 128 * 5; curX = index - 65; }
             }
             else
             {
