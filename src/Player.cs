@@ -222,8 +222,8 @@ namespace BrickPainter
                     newPosOnScreen.Y = newPosOnScreen.Y + 7;
                     if (_spriteDirection.Equals(1))
                     {
-                        if (!_newX.Equals(-2)) newPosOnScreen.X = newPosOnScreen.X - 1; // move it east or south
-                        else if (!_newY.Equals(-2)) newPosOnScreen.X = newPosOnScreen.X + 1; // move it east or south
+                        if (!_newX.Equals(-2)) newPosOnScreen.X = newPosOnScreen.X + 1; // move it east or south
+                        else if (!_newY.Equals(-2)) newPosOnScreen.X = newPosOnScreen.X - 1; // move it east or south
                     }
                     else if (_spriteDirection.Equals(-1))
                     {
