@@ -37,7 +37,7 @@ namespace BrickPainter
         private Rectangle GetSourceRectangle(int index)
         {
             int curY = 0; int curX = index;
-            if (index > 13) {curY = 128; curX = index - 13;}
+            if (index > 13) {curY = _tileSize; curX = index - 13;}
 
             return new Rectangle(curX * (_tileSize) - _tileSize, curY, _tileSize, _tileSize);
         }

@@ -122,8 +122,8 @@ namespace BrickPainter
                 // Normal and glass tiles use a single row of frames of _width by _height. Other
                 // types use a 128-pixel grid with 13 frames to a row. For example, index 14 gives
                 // (0, 128).
-                case 1:
-                case 2:
+                case (int)TileTypes.Normal:
+                case (int)TileTypes.Glass:
                     rt = new Rectangle(index * _width - _width, 0, _width, _height);
                     break;
                 default:
@@ -140,7 +140,7 @@ namespace BrickPainter
         public void Draw(SpriteBatch sb, int gt, SpriteFont sf)
         {
             // Hidden tiles (type 0) and destroyed tiles are never drawn.
-            if (_tileType.Equals(0) || _destroyed.Equals(true)) return;
+            if (_tileType.Equals((int)TileTypes.Hidden) || _destroyed.Equals(true)) return;
 
             if (_beingPainted)
             {
