@@ -48,10 +48,10 @@ namespace BrickPainter
 
         public static Vector2 GetTileCoordinates(Vector2 ISOPosition, int TileHeight)
         {
-            Vector2 _tileCoords;
-            _tileCoords.X = (float)Math.Floor((float)ISOPosition.X / (float)TileHeight);
-            _tileCoords.Y = (float)Math.Floor((float)ISOPosition.Y / (float)TileHeight);
-            return _tileCoords;
+            Vector2 tileCoords;
+            tileCoords.X = (float)Math.Floor(ISOPosition.X / TileHeight);
+            tileCoords.Y = (float)Math.Floor(ISOPosition.Y / TileHeight);
+            return tileCoords;
         }
     }
 }
