@@ -76,7 +76,6 @@ namespace BrickPainter
         public void ResetPlayer(bool FirstTime, Vector2 startPosition, Texture2D Texture)
         {
 
-            _position = default(Vector2);
             _position = startPosition;
             _texture = Texture;
             _newX = -2;
@@ -127,12 +126,10 @@ namespace BrickPainter
 
         public void Draw(SpriteBatch sb, int gt, SpriteFont sf)
         {
-            Vector2 newPosOnScreen;
-            newPosOnScreen = default(Vector2); // this is the position that the icon will be drawn - it uses the difference calculations till it ends
-            int _width = 128;
-            int _height = 128;
-            Vector2 drawMovePos;
-            drawMovePos = default(Vector2);
+            Vector2 newPosOnScreen = default(Vector2); // this is the position that the icon will be drawn - it uses the difference calculations till it ends
+            int width = 128;
+            int height = 128;
+            Vector2 drawMovePos = default(Vector2);
 
 
             spriteDelay += gt;
@@ -209,7 +206,7 @@ namespace BrickPainter
                     // Store the slide position before the centring offsets below, so they are not
                     // added again on every frame.
                     _lastMovePosition = drawMovePos; // update the last move position, so it can be used to animate the player sliding to the appropriate tile
-                    drawMovePos.X = drawMovePos.X - ((_width/2) + 3);  // position it in the centre
+                    drawMovePos.X = drawMovePos.X - ((width/2) + 3);  // position it in the centre
                     drawMovePos.Y = drawMovePos.Y - 16; // centre it on the screen
                 }
                 else if (_playerDied.Equals(true))
@@ -236,17 +233,17 @@ namespace BrickPainter
                 }
                 else
                 {
-                    newPosOnScreen = ISO.TwoDToISO(_position, _width, _height, 20);
+                    newPosOnScreen = ISO.TwoDToISO(_position, width, height, 20);
                     newPosOnScreen.Y = newPosOnScreen.Y - 18;
-                    newPosOnScreen.X = newPosOnScreen.X - (_width / 2);
+                    newPosOnScreen.X = newPosOnScreen.X - (width / 2);
                     drawMovePos = newPosOnScreen;
                 }
             }
             else
             {
-                newPosOnScreen = ISO.TwoDToISO(_position, _width, _height, 20);
+                newPosOnScreen = ISO.TwoDToISO(_position, width, height, 20);
                 newPosOnScreen.Y = newPosOnScreen.Y - 18;
-                newPosOnScreen.X = newPosOnScreen.X - (_width / 2);
+                newPosOnScreen.X = newPosOnScreen.X - (width / 2);
                 drawMovePos = newPosOnScreen;
             }
 
