@@ -15,21 +15,21 @@ namespace BrickPainter
         public static string Encrypt(string ToEncrypt, bool useHasing)
         {
             byte[] Results;
-            byte[] KeyArRay;
+            byte[] KeyArray;
             byte[] ToEncryptArray = UTF8Encoding.UTF8.GetBytes(ToEncrypt);
             string key = "ENCRYPTION_KEY_PLACEHOLDER";
             TripleDESCryptoServiceProvider TDESalgorithm = new TripleDESCryptoServiceProvider();
             if (useHasing)
             {
                 MD5CryptoServiceProvider HashProvider = new MD5CryptoServiceProvider();
-                KeyArRay = HashProvider.ComputeHash(UTF8Encoding.UTF8.GetBytes(key));
+                KeyArray = HashProvider.ComputeHash(UTF8Encoding.UTF8.GetBytes(key));
                 HashProvider.Clear();
             }
             else
             {
-                KeyArRay = UTF8Encoding.UTF8.GetBytes(key);
+                KeyArray = UTF8Encoding.UTF8.GetBytes(key);
             }
-            TDESalgorithm.Key = KeyArRay;
+            TDESalgorithm.Key = KeyArray;
             TDESalgorithm.Mode = CipherMode.ECB;
             TDESalgorithm.Padding = PaddingMode.PKCS7;
             ICryptoTransform Encryptor = TDESalgorithm.CreateEncryptor();
@@ -49,25 +49,24 @@ namespace BrickPainter
         public static string Decrypt(string cypherString, bool useHasing)
         {
             byte[] DecryptArray;
-            byte[] KeyArRay;
+            byte[] KeyArray;
             byte[] ToDecryptArray = System.Convert.FromBase64String(cypherString);
             string key = "ENCRYPTION_KEY_PLACEHOLDER";
             TripleDESCryptoServiceProvider TDESalgorithm = new TripleDESCryptoServiceProvider();
             if (useHasing)
             {
                 MD5CryptoServiceProvider HashProvider = new MD5CryptoServiceProvider();
-                KeyArRay = HashProvider.ComputeHash(UTF8Encoding.UTF8.GetBytes(key));
+                KeyArray = HashProvider.ComputeHash(UTF8Encoding.UTF8.GetBytes(key));
                 HashProvider.Clear();
             }
             else
             {
-                KeyArRay = UTF8Encoding.UTF8.GetBytes(key);
+                KeyArray = UTF8Encoding.UTF8.GetBytes(key);
             }
-            TDESalgorithm.Key = KeyArRay;
+            TDESalgorithm.Key = KeyArray;
             TDESalgorithm.Mode = CipherMode.ECB;
             TDESalgorithm.Padding = PaddingMode.PKCS7;
-            ICryptoTransform ICTransform;
-            ICTransform = TDESalgorithm.CreateDecryptor();
+            ICryptoTransform ICTransform = TDESalgorithm.CreateDecryptor();
             try
             {
                 DecryptArray = ICTransform.TransformFinalBlock(ToDecryptArray, 0, ToDecryptArray.Length);
