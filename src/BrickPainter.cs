@@ -126,7 +126,7 @@ namespace BrickPainter
                     int type = rows[y][x];
                     FloorPlate plate = new FloorPlate(_plates.Count, new Vector2(x, y), _tileTextures[type], TileSize, TileSize, type);
                     // Bonus tiles (types 3-10) open and close from the level's start.
-                    if (type > 2) plate.RevealTile();
+                    if (type > (int)FloorPlate.TileTypes.Glass) plate.RevealTile();
                     _plates.Add(plate);
                 }
             }
@@ -204,7 +204,7 @@ namespace BrickPainter
                 if (!_player.MovingPlayer) Land(PlateAt(_player.Position));
             }
             else if (Gone(PlateAt(_player.Position))) _player.PlayerDied = true;
-            else if (_plates.TrueForAll(plate => plate.TileType == 0 || plate.Destroyed || plate.Painted))
+            else if (_plates.TrueForAll(plate => plate.TileType == (int)FloorPlate.TileTypes.Hidden || plate.Destroyed || plate.Painted))
             {
                 if (_level + 1 < _levels.Count) StartLevel(_level + 1, false);
                 else GameOver();
@@ -231,13 +231,13 @@ namespace BrickPainter
 
         private bool Gone(FloorPlate plate)
         {
-            return plate.TileType == 0 || plate.RemovingTile || plate.Destroyed;
+            return plate.TileType == (int)FloorPlate.TileTypes.Hidden || plate.RemovingTile || plate.Destroyed;
         }
 
         private void Land(FloorPlate plate)
         {
             if (Gone(plate)) _player.PlayerDied = true;
-            else if (plate.TileType == 2)
+            else if (plate.TileType == (int)FloorPlate.TileTypes.Glass)
             {
                 // Glass cracks on the first landing and is painted on a landing after the player left it.
                 if (!plate.TileCracked) plate.CrackTile();
@@ -261,20 +261,20 @@ namespace BrickPainter
         {
             switch (plate.TileType)
             {
-                case 3:
+                case (int)FloorPlate.TileTypes.Bomb:
                     plate.ExplodeTile();
                     _player.Boom = true;
                     _player.Texture = _explosionTexture;
                     _player.TotalSprites = ExplosionFrames;
                     _player.CurrentSprite = 1;
                     break;
-                case 4: _player.Lives++; break;
-                case 5: _timeLeft += ExtraTime; break;
-                case 6: _plates.FindAll(other => other.Position.X == _player.Position.X).ForEach(Paint); break;
-                case 7: _plates.FindAll(other => other.Position.Y == _player.Position.Y).ForEach(Paint); break;
-                case 8: _player.Sticky = true; break;
-                case 9: _player.Slick = true; break;
-                case 10: _player.Reverse = true; break;
+                case (int)FloorPlate.TileTypes.ExtraLife: _player.Lives++; break;
+                case (int)FloorPlate.TileTypes.ExtraTime: _timeLeft += ExtraTime; break;
+                case (int)FloorPlate.TileTypes.PaintRowNS: _plates.FindAll(other => other.Position.X == _player.Position.X).ForEach(Paint); break;
+                case (int)FloorPlate.TileTypes.PaintRowEW: _plates.FindAll(other => other.Position.Y == _player.Position.Y).ForEach(Paint); break;
+                case (int)FloorPlate.TileTypes.Sticky: _player.Sticky = true; break;
+                case (int)FloorPlate.TileTypes.Slick: _player.Slick = true; break;
+                case (int)FloorPlate.TileTypes.Reverse: _player.Reverse = true; break;
             }
         }
 

@@ -39,7 +39,7 @@ namespace BrickPainter
         private int BeingPaintedTime = 0;
         private int PaintedDelay = 100;
 
-        private enum TileTypes
+        public enum TileTypes
         {
             Hidden = 0,
             Normal = 1,
